@@ -133,7 +133,11 @@ public class MyDevicesAppService : IdentityDevicePublicAppService, IMyDevicesApp
     {
         CheckMyDeviceActivation();
 
-        await CheckCurrentDeviceIsMainAsync();
+        // A device may switch itself off (sign out) without being main.
+        if (id != CurrentUser.FindDeviceId())
+        {
+            await CheckCurrentDeviceIsMainAsync();
+        }
 
         var device = await GetEntityAsync(id);
 
@@ -163,8 +167,8 @@ public class MyDevicesAppService : IdentityDevicePublicAppService, IMyDevicesApp
     }
     
     /// <summary>
-    /// Signs out by deactivating the caller's device, which also runs the activation and
-    /// main-device checks. Without a device id it only leaves an audit note.
+    /// Signs out by deactivating the caller's device, which runs the activation check and refuses
+    /// a main device, but needs no main device. Without a device id it only leaves an audit note.
     /// </summary>
     public virtual async Task LogoutCurrentAsync()
     {
@@ -206,7 +210,7 @@ public class MyDevicesAppService : IdentityDevicePublicAppService, IMyDevicesApp
             input.IsActive,
             input.FromDate,
             input.ToDate,
-            input.OtherInfo,
+            input.Sorting,
             int.MaxValue,
             0);
 

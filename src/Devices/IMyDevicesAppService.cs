@@ -1,0 +1,3 @@
+namespace Ixtetor.Galralin.IdentityDevice.Devices;
+
+public interface IMyDevicesAppService;

@@ -1,0 +1,3 @@
+namespace Ixtetor.Galralin.IdentityDevice.Devices;
+
+public record IdentityDeviceCacheItem(Guid UserId, bool IsActive, bool IsMain);

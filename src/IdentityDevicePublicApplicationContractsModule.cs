@@ -1,0 +1,5 @@
+using Ixtetor.Galralin.Modularity;
+
+namespace Ixtetor.Galralin.IdentityDevice;
+
+public class IdentityDevicePublicApplicationContractsModule : GalralinModule;

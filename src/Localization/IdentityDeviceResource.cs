@@ -1,0 +1,3 @@
+namespace Ixtetor.Galralin.IdentityDevice.Localization;
+
+public class IdentityDeviceResource;
